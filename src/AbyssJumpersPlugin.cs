@@ -9,12 +9,9 @@ using UnityEngine;
 
 namespace AbyssJumpers;
 
-[BepInPlugin("QuameRio.AbyssJumpers", "Abyss Jumpers", "1.0.0")]
+[BepInPlugin(PluginGuid, PluginName, PluginVersion)]
 public sealed class AbyssJumpersPlugin : BasePlugin
 {
-    /// <summary>
-    /// Keep these equal to the strings in the BepInPlugin attribute.
-    /// </summary>
     internal const string PluginGuid = "QuameRio.AbyssJumpers";
     internal const string PluginName = "Abyss Jumpers";
     internal const string PluginVersion = "1.0.0";
