@@ -1,10 +1,8 @@
 using System;
-using System.Runtime.CompilerServices;
 using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
 using BepInEx.Unity.IL2CPP;
-using BepInEx.Unity.IL2CPP.Utils;
 using UnityEngine;
 
 namespace AbyssJumpers;
